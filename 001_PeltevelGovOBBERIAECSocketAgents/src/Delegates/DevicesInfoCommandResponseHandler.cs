@@ -1,0 +1,9 @@
+using Peltevel.Gov.OBBERIA.EC.Messages;
+namespace Peltevel.Gov.OBBERIA.EC.SocketAgents.Delegates
+{
+    /// <summary>
+    /// Notify the event for Devices Info Command Response
+    /// </summary>
+    /// <param name="response">data holder of the response</param>
+    public delegate void DevicesInfoCommandResponseHandler(ClientCommandResponse response);
+}
