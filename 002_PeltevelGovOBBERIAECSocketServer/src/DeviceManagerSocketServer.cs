@@ -95,7 +95,7 @@ namespace Peltevel.Gov.OBBERIA.EC.SocketServer
                 MessageType messageType = MessageUtility.GetXmlMessageType(messageContent);
                 switch (messageType)
                 {
-                    case MessageType.ClientCommandRequest:
+                    case MessageType.ClientRunningDevicesInfoRequest:
                         ClientCommandRequest clientCmdRequest = MessageSerializer.Deserialize<ClientCommandRequest>(messageContent);
                         TraceLogger.Log(string.Format(CultureInfo.CurrentCulture, "DeviceManagerSocketServer:ProcessMessage(): Received {0} message with Request Id:{1}{2}", messageType.ToString(), clientCmdRequest.RequestId, Environment.NewLine + messageContent), TraceEventType.Verbose, LogType.MessageViewer);
                         // Each handler is invoked only when a subscriber exists. With no
@@ -106,7 +106,7 @@ namespace Peltevel.Gov.OBBERIA.EC.SocketServer
                             OnRunningDevicesRequest(clientCmdRequest, socketState);
                         }
                         break;
-                    case MessageType.HandshakeDeviceManagerEventRequest:
+                    case MessageType.HandshakeRequest:
                         DeviceManagerEventRequest handshakeDevMgrEvRequest = MessageSerializer.Deserialize<DeviceManagerEventRequest>(messageContent);
                         TraceLogger.Log(string.Format(CultureInfo.CurrentCulture, "DeviceManagerSocketServer:ProcessMessage(): Received {0} message with Request Id:{1}{2}", messageType.ToString(), handshakeDevMgrEvRequest.RequestId, Environment.NewLine + messageContent), TraceEventType.Verbose, LogType.MessageViewer);
                         // A handshake carries either a VDM block or an APP block. When VDM is
@@ -129,7 +129,7 @@ namespace Peltevel.Gov.OBBERIA.EC.SocketServer
                             OnHandshakeEventRequest(handshakeDevMgrEvRequest, socketState);
                         }
                         break;
-                    case MessageType.PingDeviceManagerEventRequest:
+                    case MessageType.PingRequest:
                         DeviceManagerEventRequest pingDevMgrEvReq = MessageSerializer.Deserialize<DeviceManagerEventRequest>(messageContent);
                         TraceLogger.Log(string.Format(CultureInfo.CurrentCulture, "DeviceManagerSocketServer:ProcessMessage(): Received {0} message with Request Id:{1}{2}", messageType.ToString(), pingDevMgrEvReq.RequestId, Environment.NewLine + messageContent), TraceEventType.Verbose, LogType.MessageViewer);
                         if (null != OnPingEventRequest)
@@ -137,7 +137,7 @@ namespace Peltevel.Gov.OBBERIA.EC.SocketServer
                             OnPingEventRequest(pingDevMgrEvReq, socketState);
                         }
                         break;
-                    case MessageType.ArivalDeviceManagerEventRequest:
+                    case MessageType.DeviceArrivalRequest:
                         DeviceManagerEventRequest arivalDevMgrEvReq = MessageSerializer.Deserialize<DeviceManagerEventRequest>(messageContent);
                         TraceLogger.Log(string.Format(CultureInfo.CurrentCulture, "DeviceManagerSocketServer:ProcessMessage(): Received {0} message with Request Id:{1}{2}", messageType.ToString(), arivalDevMgrEvReq.RequestId, Environment.NewLine + messageContent), TraceEventType.Verbose, LogType.MessageViewer);
                         if (null != OnDeviceArrivalEventRequest)
@@ -145,7 +145,7 @@ namespace Peltevel.Gov.OBBERIA.EC.SocketServer
                             OnDeviceArrivalEventRequest(arivalDevMgrEvReq, socketState);
                         }
                         break;
-                    case MessageType.RemovalDeviceManagerEventRequest:
+                    case MessageType.DeviceRemovalRequest:
                         DeviceManagerEventRequest removalDevMgrEvReq = MessageSerializer.Deserialize<DeviceManagerEventRequest>(messageContent);
                         TraceLogger.Log(string.Format(CultureInfo.CurrentCulture, "DeviceManagerSocketServer:ProcessMessage(): Received {0} message with Request Id:{1}{2}", messageType.ToString(), removalDevMgrEvReq.RequestId, Environment.NewLine + messageContent), TraceEventType.Verbose, LogType.MessageViewer);
                         if (null != OnDeviceRemovalEventRequest)

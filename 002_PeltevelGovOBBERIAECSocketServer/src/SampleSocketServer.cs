@@ -56,10 +56,10 @@ namespace Peltevel.Gov.OBBERIA.EC.SocketServer
                     , request.RequestCode.ToString(), request.RequestId), TraceEventType.Verbose, LogType.SocketServer);
 
                 // Based on the request code, invoke the corresponding delegate.
-                switch ((DemoAppRequestCode)request.RequestCode)
+                switch (request.RequestCode)
                 {
                     // Request codes other than SampleRequest are logged but otherwise ignored.
-                    case DemoAppRequestCode.SampleRequest:
+                    case BERRequestCode.GetSampleViewFrame:
                         // With no subscriber attached, the request is dropped silently after
                         // logging.
                         if (this.OnSampleRequest != null)

@@ -34,7 +34,7 @@ namespace Peltevel.Gov.OBBERIA.EC.SocketServer
                 request.Deserialize(messageBytes);
                 switch (request.RequestCode)
                 { 
-                    case BERRequestCode.GetFrameRequest:
+                    case BERRequestCode.GetSampleFrame:
                         // The socket state is not passed on, so the handler has to rely on the
                         // request itself to know where the frame goes.
                         if (null != OnFrameRequest)

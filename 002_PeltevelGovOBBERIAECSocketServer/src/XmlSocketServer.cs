@@ -55,7 +55,7 @@ namespace Peltevel.Gov.OBBERIA.EC.SocketServer
                 MessageType messageType = MessageUtility.GetXmlMessageType(message);
                 switch (messageType)
                 {
-                    case MessageType.SubscribeRequestMessage:
+                    case MessageType.EventSubscriptionRequest:
                         {
                             // Subscription, start, force and stop all share DeviceCommandRequest.
                             // Only the message kind tells them apart, so the event that is raised
@@ -74,7 +74,7 @@ namespace Peltevel.Gov.OBBERIA.EC.SocketServer
 
                             break;
                         }
-                    case MessageType.StartCaptureMessage:
+                    case MessageType.StartCaptureRequest:
                         {
                             DeviceCommandRequest request = MessageSerializer.Deserialize<DeviceCommandRequest>(message);
                             TraceLogger.Log(String.Format(CultureInfo.CurrentCulture,
@@ -87,7 +87,7 @@ namespace Peltevel.Gov.OBBERIA.EC.SocketServer
 
                             break;
                         }
-                    case MessageType.ForceCaptureMessage:
+                    case MessageType.ForceCaptureRequest:
                         {
                             DeviceCommandRequest request = MessageSerializer.Deserialize<DeviceCommandRequest>(message);
                             TraceLogger.Log(String.Format(CultureInfo.CurrentCulture,
@@ -100,7 +100,7 @@ namespace Peltevel.Gov.OBBERIA.EC.SocketServer
 
                             break;
                         }
-                    case MessageType.StopCaptureMessage:
+                    case MessageType.StopCaptureRequest:
                         {
                             DeviceCommandRequest request = MessageSerializer.Deserialize<DeviceCommandRequest>(message);
                             TraceLogger.Log(String.Format(CultureInfo.CurrentCulture,
@@ -114,7 +114,7 @@ namespace Peltevel.Gov.OBBERIA.EC.SocketServer
                             break;
                         }
                     // A device event response is only ever surfaced as capture-complete.
-                    case MessageType.DeviceEventResponseMessage:
+                    case MessageType.CaptureCompleteEventResponse:
                         {
                             DeviceEventResponse response = MessageSerializer.Deserialize<DeviceEventResponse>(message);
                             TraceLogger.Log(String.Format(CultureInfo.CurrentCulture,

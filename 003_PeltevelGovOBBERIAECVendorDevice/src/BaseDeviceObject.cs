@@ -5,6 +5,7 @@ using System.Configuration;
 using Peltevel.Gov.OBBERIA.EC.Messages;
 using Peltevel.Gov.OBBERIA.EC.Utilities;
 using Peltevel.Gov.OBBERIA.EC.SocketServer;
+using Delegates = Peltevel.Gov.OBBERIA.EC.SocketServer.Delegates;
 using System.Globalization;
 using System.Diagnostics;
 using System.Runtime.CompilerServices;
@@ -196,7 +197,7 @@ namespace Peltevel.Gov.OBBERIA.EC.VendorDeviceManager
             SocketMessage message = new SocketMessage()
             {
                 IsRequest = false,
-                MessageType = MessageType.SubscriptionResponse,
+                MessageType = MessageType.EventSubscriptionResponse,
                 CorrelationID = response.RequestId
             };
             // Encoding.ASCII turns any non-ASCII character in the serialized XML into '?'.
@@ -470,10 +471,10 @@ namespace Peltevel.Gov.OBBERIA.EC.VendorDeviceManager
                     CorrelationID = response.RequestId
                 };
                 if (request.RequestCode == BERRequestCode.GetSampleFrame)
-                    message.MessageType = MessageType.CaptureFrameSampleResponse;
+                    message.MessageType = MessageType.GetFrameResponse;
                 else
                 {
-                    message.MessageType = MessageType.ViewFrameSampleResponse;
+                    message.MessageType = MessageType.GetSampleResponse;
                     TraceLogger.Log(string.Format(CultureInfo.CurrentCulture, this.GetType().Name + ".SendVideoFrame(): Sending Get Sample response for Request Id:{0}", request.RequestId), TraceEventType.Information, LogType.SampleResponse);
                 }
                 message.Message = response.Serialize();

@@ -13,7 +13,6 @@ using Peltevel.Gov.OBBERIA.EC.Messages;
 using Peltevel.Gov.OBBERIA.EC.Utilities;
 using System.Globalization;
 using System.Configuration;
-using CallbackClass;
 
 namespace Peltevel.Gov.OBBERIA.EC.VendorDeviceManager
 {
@@ -289,7 +288,7 @@ namespace Peltevel.Gov.OBBERIA.EC.VendorDeviceManager
             deviceEvent.RequestId = Guid.NewGuid().ToString();
             deviceEvent.CaptureComplete = new DeviceEventRequestCaptureComplete();
             deviceEvent.CaptureComplete.SampleURI = LocalIPAddress.ToString() + ":" + SampleSocketServerPort;
-            SocketMessage sMessage = new SocketMessage { IsRequest = true, MessageType = MessageType.DevEvtCaptureCompleteRequest, CorrelationID = deviceEvent.RequestId };
+            SocketMessage sMessage = new SocketMessage { IsRequest = true, MessageType = MessageType.CaptureCompleteEventRequest, CorrelationID = deviceEvent.RequestId };
             sMessage.Message = System.Text.Encoding.ASCII.GetBytes(MessageSerializer.Serialize(deviceEvent));
             XmlSocketServer.Send(sMessage);
         }

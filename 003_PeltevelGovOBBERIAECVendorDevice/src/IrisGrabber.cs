@@ -55,7 +55,7 @@ namespace Peltevel.Gov.OBBERIA.EC.VendorDeviceManager
         /// before conversion. Previews use quality 0 and rotation -1, -1 instead of measured
         /// values.
         /// </summary>
-        public void CaptureImageCallBackMethod(IntPtr image)
+        public void CaptureImageCallBackMethod(IntPtr image, Int32 which)
         {
             int width = 640;
             int height = 480;
@@ -78,7 +78,7 @@ namespace Peltevel.Gov.OBBERIA.EC.VendorDeviceManager
             }
         }
 
-        public void CaptureStatusCallBackMethod(byte status)
+        public void CaptureStatusCallBackMethod(Int32 status)
         {
             byte[] pData;
             byte[] IrisIsoData;
@@ -137,7 +137,7 @@ namespace Peltevel.Gov.OBBERIA.EC.VendorDeviceManager
                 }
                 // Edge detection for tracking relies on this being updated after each status. If
                 // an exception is thrown above, it keeps the earlier value.
-                PreviousStatus = status;
+                PreviousStatus = (byte)status;
             }
             catch (Exception lException)
             {
@@ -245,7 +245,7 @@ namespace Peltevel.Gov.OBBERIA.EC.VendorDeviceManager
                 // references handed over here outlive this call. CaptureStatusCallBackMethod reads
                 // them when capture completes.
                 rError = AD100.StartCaptureIrisImages(ref pImage1[0], ref pImage2[0],
-                                (uint)IrisCaptureMode.ICM_OPTIMAL_NO_FLASH, whichEye, ref Result1, ref Quality1, ref Result2, ref Quality2,
+                                (int)IrisCaptureMode.ICM_OPTIMAL_NO_FLASH, whichEye, ref Result1, ref Quality1, ref Result2, ref Quality2,
                                 ref Rotation, ref RotUncert, "RL",
                                 75, 50, CBImage, CBStatus, true);
                 TraceLogger.Log("IrisGrabber.StartCapture(): After Start Capture Call", System.Diagnostics.TraceEventType.Information, LogType.Debug);

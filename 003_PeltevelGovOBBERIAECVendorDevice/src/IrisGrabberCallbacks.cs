@@ -5,7 +5,6 @@ using System.Runtime.ConstrainedExecution;
 using System.Security.Permissions;
 using Peltevel.Gov.OBBERIA.EC.Messages;
 using Peltevel.Gov.OBBERIA.EC.Utilities;
-using CallbackClass;
 
 /// <summary>
 /// Native callback carrying a pointer to a captured image.

@@ -264,7 +264,7 @@ namespace Peltevel.Gov.OBBERIA.EC.VendorDeviceManager
             {
                 CorrelationID = deviceManagerEventRequest.RequestId,
                 IsRequest = true,
-                MessageType = MessageType.Connect,
+                MessageType = MessageType.HandshakeRequest,
                 Message = Encoding.ASCII.GetBytes(MessageSerializer.Serialize(deviceManagerEventRequest))
             };
 
@@ -323,7 +323,7 @@ namespace Peltevel.Gov.OBBERIA.EC.VendorDeviceManager
                 {
                     CorrelationID = deviceManagerEventRequest.RequestId,
                     IsRequest = true,
-                    MessageType = MessageType.Ping,
+                    MessageType = MessageType.PingRequest,
                     Message = Encoding.ASCII.GetBytes(MessageSerializer.Serialize(deviceManagerEventRequest))
                 };
 
@@ -365,7 +365,7 @@ namespace Peltevel.Gov.OBBERIA.EC.VendorDeviceManager
                 {
                     CorrelationID = deviceArrival.RequestId,
                     IsRequest = true,
-                    MessageType = MessageType.DeviceArrival,
+                    MessageType = MessageType.DeviceArrivalRequest,
                     Message = Encoding.ASCII.GetBytes(MessageSerializer.Serialize(deviceArrival))
                 };
 
@@ -389,7 +389,7 @@ namespace Peltevel.Gov.OBBERIA.EC.VendorDeviceManager
                 {
                     CorrelationID = deviceRemoval.RequestId,
                     IsRequest = true,
-                    MessageType = MessageType.DeviceRemoval,
+                    MessageType = MessageType.DeviceRemovalRequest,
                     Message = Encoding.ASCII.GetBytes(MessageSerializer.Serialize(deviceRemoval))
                 };
 

@@ -1,0 +1,19 @@
+namespace Peltevel.Gov.OBBERIA.EC.Messages
+{
+    /// <remarks/>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "2.0.50727.3038")]
+    [System.SerializableAttribute()]
+    public enum ActionType {
+        /// <remarks/>
+        MoveBack,
+        
+        /// <remarks/>
+        MoveForward,
+        
+        /// <remarks/>
+        MoveLeft,
+        
+        /// <remarks/>
+        MoveRight,
+    }
+}
