@@ -10,6 +10,10 @@ namespace Peltevel.Gov.OBBERIA.EC.VendorDeviceManager
     {
         public static void Main()
         {
+            // The socket servers, the ping loop and the device poll each hold a pool thread for
+            // good, so the pool starts with room for them beside the message handlers.
+            ThreadPool.SetMinThreads(32, 32);
+
             ManualResetEvent stopEvent = new ManualResetEvent(false);
             VDMManager manager = new VDMManager();
 
