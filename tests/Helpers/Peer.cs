@@ -69,7 +69,16 @@ namespace Peltevel.Gov.OBBERIA.EC.Tests.Helpers
 
         public T Receive<T>()
         {
-            return MessageSerializer.Deserialize<T>(Encoding.ASCII.GetString(Receive()));
+            return MessageSerializer.Deserialize<T>(ReceiveXml());
+        }
+
+        /// <summary>
+        /// The next XML message, or null once the other end has closed the connection.
+        /// </summary>
+        public string ReceiveXml()
+        {
+            byte[] message = Receive();
+            return message == null ? null : Encoding.ASCII.GetString(message);
         }
 
         public void Dispose()
