@@ -58,7 +58,7 @@ namespace Peltevel.Gov.OBBERIA.EC.SocketServer
                 // Based on the request code, invoke the corresponding delegate.
                 switch (request.RequestCode)
                 {
-                    // Request codes other than SampleRequest are logged but otherwise ignored.
+                    // Request codes other than GetSampleViewFrame are logged but otherwise ignored.
                     case BERRequestCode.GetSampleViewFrame:
                         // With no subscriber attached, the request is dropped silently after
                         // logging.
