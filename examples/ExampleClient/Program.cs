@@ -22,8 +22,9 @@ public static class Program
         dmAgent.OnHandshakeEventResponse += response => dmReplied.Set();
         dmAgent.OnRunningDevicesInfoResponse += response =>
         {
-            Console.WriteLine("Running devices: " + (response.RunningDevicesInfo ?? new ClientCommandResponseArrival[0]).Length);
-            foreach (ClientCommandResponseArrival arrival in response.RunningDevicesInfo ?? new ClientCommandResponseArrival[0])
+            ClientCommandResponseArrival[] devices = response.RunningDevicesInfo ?? new ClientCommandResponseArrival[0];
+            Console.WriteLine("Running devices: " + devices.Length);
+            foreach (ClientCommandResponseArrival arrival in devices)
                 Console.WriteLine("  " + arrival.DeviceURI + " " + arrival.Modality + " " + arrival.DeviceMake + " " + arrival.DeviceModel + " " + arrival.SerialNumber);
             dmReplied.Set();
         };
