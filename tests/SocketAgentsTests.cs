@@ -57,7 +57,7 @@ namespace Peltevel.Gov.OBBERIA.EC.Tests
         }
 
         [Fact]
-        public void SendRequest_WithNoServerThrowsAndKeepsNoCorrelation()
+        public void SendRequest_ThrowsWhenTheSendFailsWithNoServerOrLater()
         {
             string id = NewId();
             using (XmlSocketAgent agent = new XmlSocketAgent("127.0.0.1", 47122))
@@ -65,6 +65,39 @@ namespace Peltevel.Gov.OBBERIA.EC.Tests
                 Assert.Throws<SocketAgentException>(() => agent.SendRequest(Request(new DeviceCommandRequest { RequestId = id, ForceCapture = new object() }, id, MessageType.ForceCaptureRequest)));
             }
             Assert.False(CorrelationIDDictionary.Contains(id));
+
+            // The server reads nothing and resets each connection while a send is under way.
+            TcpListener listener = new TcpListener(IPAddress.Loopback, 47125);
+            listener.Start();
+            Thread server = new Thread(() =>
+            {
+                for (int i = 0; i < 5; i++)
+                {
+                    Socket socket = listener.AcceptSocket();
+                    Thread.Sleep(200);
+                    socket.LingerState = new LingerOption(true, 0);
+                    socket.Close();
+                }
+            });
+            server.Start();
+            int failed = 0;
+            using (XmlSocketAgent agent = new XmlSocketAgent("127.0.0.1", 47125))
+            {
+                for (int i = 0; i < 5; i++)
+                {
+                    try
+                    {
+                        agent.SendRequest(new SocketMessage { MessageType = MessageType.Monitor, Message = new byte[1 << 25] });
+                    }
+                    catch (SocketAgentException)
+                    {
+                        failed++;
+                    }
+                }
+            }
+            server.Join();
+            listener.Stop();
+            Assert.Equal(5, failed);
         }
 
         [Fact]

@@ -94,8 +94,8 @@ namespace Peltevel.Gov.OBBERIA.EC.SocketAgents
         public BaseSocketAgent(string serverName, List<int> portNumbers)
         {
             // The caller's list is kept, not copied, so later changes to it affect probing.
-            // _PortNumber stays 0 until a port has been identified, so logs written before then
-            // show port 0.
+            // _PortNumber stays 0 until a port has been identified, so logs written before then,
+            // other than those of the probe itself, show port 0.
             this._ServerName = serverName;
             this._PortNumbers = portNumbers;
             this.SetBufferSize();
@@ -271,9 +271,10 @@ namespace Peltevel.Gov.OBBERIA.EC.SocketAgents
         public void SendRequest(SocketMessage message)
         {
             // The connection is opened lazily. The result of Connect is ignored, and the Connected
-            // check below decides.
+            // check below decides. A socket that is no longer connected is closed first.
             if (this._Socket == null || !this._Socket.Connected)
             {
+                this._Socket?.Close();
                 this.Connect();
             }
 
@@ -294,12 +295,13 @@ namespace Peltevel.Gov.OBBERIA.EC.SocketAgents
                         CorrelationIDDictionary.Add(message.CorrelationID, message.MessageType);
                     }
 
-                    IAsyncResult sendResult = this._Socket.BeginSend(message.Message, 0, message.Message.Length, SocketFlags.None, new AsyncCallback(SendCallback), state);
+                    IAsyncResult sendResult = this._Socket.BeginSend(message.Message, 0, message.Message.Length, SocketFlags.None, null, state);
 
-                    // The wait makes the send blocking for the caller. The failure flag can be set
-                    // by the catch blocks below or by SendCallback, through the shared state
-                    // object.
+                    // The wait makes the send blocking for the caller. SendCallback then completes
+                    // the send on this thread, so its failure flag is set before it is read below;
+                    // the catch blocks below set the same flag.
                     sendResult.AsyncWaitHandle.WaitOne();
+                    this.SendCallback(sendResult);
                     sendResult.AsyncWaitHandle.Close();
 
                     // Successful Monitor messages are not logged.
@@ -351,8 +353,7 @@ namespace Peltevel.Gov.OBBERIA.EC.SocketAgents
                 }
                 catch (Exception exception)
                 {
-                    // Other exception types are only logged. They leave IsSendException unset, so
-                    // the caller gets no SocketAgentException and the correlation entry stays.
+                    state.IsSendException = true;
                     TraceLogger.Log(
                                     string.Format(CultureInfo.CurrentCulture, 
                                     this.GetType().Name + ".SendRequest(): Exception in sending message to socket server {0}:{1} - {2}", 
@@ -387,7 +388,7 @@ namespace Peltevel.Gov.OBBERIA.EC.SocketAgents
         #region Private Methods
 
         /// <summary>
-        /// This callback method invokes when AsyncSend call finishes its operation
+        /// SendRequest invokes this method when AsyncSend call finishes its operation
         /// </summary>
         /// <param name="ar">Async Transaction</param>
         private void SendCallback(IAsyncResult ar)
@@ -425,6 +426,7 @@ namespace Peltevel.Gov.OBBERIA.EC.SocketAgents
             }
             catch (Exception exception)
             {
+                state.IsSendException = true;
                 TraceLogger.Log(
                                 string.Format(CultureInfo.CurrentCulture, 
                                 this.GetType().Name + ".SendCallback(): Exception in sending to server {0}:{1} - {2}", 
@@ -644,13 +646,15 @@ namespace Peltevel.Gov.OBBERIA.EC.SocketAgents
                 catch (SocketException exception)
                 {
                     // A refused connection moves on to the next candidate port, unless it was the
-                    // last one. Any other socket error stops the probe at once. Either way,
-                    // Connect catches the rethrown exception and returns false.
+                    // last one. Any other socket error stops the probe at once. Either way, the
+                    // socket of the failed attempt is closed, and Connect catches the rethrown
+                    // exception and returns false.
+                    this._Socket.Close();
                     TraceLogger.Log(
                                     string.Format(CultureInfo.CurrentCulture, 
                                     this.GetType().Name + ".IdentifyPortAndConnect(): Exception in trying to connect to socket server on {0}:{1} - {2}", 
                                     this._ServerName, 
-                                    this._PortNumber, 
+                                    this._PortNumbers[i], 
                                     exception.Message + Environment.NewLine + exception.StackTrace), 
                                     TraceEventType.Error, 
                                     LogType.SocketConnect);
