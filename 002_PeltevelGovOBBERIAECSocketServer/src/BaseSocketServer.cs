@@ -161,6 +161,7 @@ namespace Peltevel.Gov.OBBERIA.EC.SocketServer
                         throw;
                     }
 
+                    listenerSocket.Close();
                     continue;
                 }
 
@@ -241,14 +242,16 @@ namespace Peltevel.Gov.OBBERIA.EC.SocketServer
             {
                 try
                 {
-                    IAsyncResult result = workerSocket.BeginSend(message.Message, 0, message.Message.Length, SocketFlags.None, new AsyncCallback(SendCallback), state);
+                    IAsyncResult result = workerSocket.BeginSend(message.Message, 0, message.Message.Length, SocketFlags.None, null, state);
 
                     // Waiting on the handle makes the send synchronous. Send returns only after
-                    // the async send has completed or failed.
+                    // the async send has completed or failed, and SendCallback has completed it on
+                    // this thread, so a failed send is not logged as sent.
                     result.AsyncWaitHandle.WaitOne();
+                    SendCallback(result);
                     result.AsyncWaitHandle.Close();
 
-                    if (message.MessageType != MessageType.RequestAlive)
+                    if (!state.IsSendException && message.MessageType != MessageType.RequestAlive)
                     {
                         TraceLogger.Log(
                             String.Format(CultureInfo.CurrentCulture, "{0}.Send(): {1} with Request Id {2} sent successfully to client {3}",
@@ -290,8 +293,8 @@ namespace Peltevel.Gov.OBBERIA.EC.SocketServer
                     catch (Exception ex)
                     {
                         TraceLogger.Log(
-                            String.Format(CultureInfo.CurrentCulture, "{0}.Shutdown(): Exception in shutting down worker socket {1} - {2}",
-                            GetType().Name, _WorkerSocket.RemoteEndPoint.ToString(), ex.Message + Environment.NewLine + ex.StackTrace),
+                            String.Format(CultureInfo.CurrentCulture, "{0}.Shutdown(): Exception in shutting down worker socket on port {1} - {2}",
+                            GetType().Name, _PortNumber, ex.Message + Environment.NewLine + ex.StackTrace),
                             TraceEventType.Error, LogType.DeviceManagerSocketServer);
                     }
 
@@ -299,8 +302,8 @@ namespace Peltevel.Gov.OBBERIA.EC.SocketServer
                     catch (Exception ex)
                     {
                         TraceLogger.Log(
-                            String.Format(CultureInfo.CurrentCulture, "{0}.Shutdown(): Exception in closing worker socket {1} - {2}",
-                            GetType().Name, _WorkerSocket.RemoteEndPoint.ToString(), ex.Message + Environment.NewLine + ex.StackTrace),
+                            String.Format(CultureInfo.CurrentCulture, "{0}.Shutdown(): Exception in closing worker socket on port {1} - {2}",
+                            GetType().Name, _PortNumber, ex.Message + Environment.NewLine + ex.StackTrace),
                             TraceEventType.Error, LogType.DeviceManagerSocketServer);
                     }
 
@@ -411,7 +414,7 @@ namespace Peltevel.Gov.OBBERIA.EC.SocketServer
         }
 
         /// <summary>
-        /// Callback for sending data
+        /// Completes sending data, once Send has waited for it
         /// </summary>
         /// <param name="ar"></param>
         private void SendCallback(IAsyncResult ar)
@@ -442,6 +445,8 @@ namespace Peltevel.Gov.OBBERIA.EC.SocketServer
             }
             catch (Exception)
             {
+                state.IsSendException = true;
+
                 TraceLogger.Log(
                         String.Format(CultureInfo.CurrentCulture, "{0}.SendCallback(): Exception in sending data",
                         GetType().Name),
@@ -463,19 +468,22 @@ namespace Peltevel.Gov.OBBERIA.EC.SocketServer
             try
             {
                 // A socket that is no longer connected ends its read chain without calling
-                // EndReceive.
+                // EndReceive, and is closed, unless WorkerSocketCollection holds it: the device
+                // manager server's sockets are closed there.
                 if (state.Socket.Connected)
                 {
                     receivedLength = state.Socket.EndReceive(ar);
                 }
                 else
                 {
+                    if (!(this is DeviceManagerSocketServer))
+                        state.Socket.Close();
                     return;
                 }
 
 
                 // A zero-byte read means the client closed its side. No further receive is posted,
-                // so reading on this socket stops.
+                // so reading on this socket stops, and it is closed as above.
                 if (receivedLength > 0)
                 {
                     // One read may yield several complete messages or none. The same state is
@@ -503,6 +511,10 @@ namespace Peltevel.Gov.OBBERIA.EC.SocketServer
                     {
                         state.Socket.BeginReceive(state.Buffer, 0, _BufferSize, SocketFlags.None, new AsyncCallback(ReadCallback), state);
                     }
+                }
+                else if (!(this is DeviceManagerSocketServer))
+                {
+                    state.Socket.Close();
                 }
             }
             catch (Exception ex)

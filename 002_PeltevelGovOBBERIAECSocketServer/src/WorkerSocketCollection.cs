@@ -192,7 +192,7 @@ namespace Peltevel.Gov.OBBERIA.EC.SocketServer
                                 TraceEventType.Information, LogType.Both);
                             try
                             {
-                                wSocket.Socket.Shutdown(SocketShutdown.Both);
+                                wSocket.Socket?.Shutdown(SocketShutdown.Both);
                             }
                             catch (Exception ex)
                             {
@@ -203,7 +203,7 @@ namespace Peltevel.Gov.OBBERIA.EC.SocketServer
                             }
                             try
                             {
-                                wSocket.Socket.Close();
+                                wSocket.Socket?.Close();
                             }
                             catch (Exception ex)
                             {
