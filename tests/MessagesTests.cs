@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
 using Peltevel.Gov.OBBERIA.EC.Messages;
 using Peltevel.Gov.OBBERIA.EC.Sockets.Common;
 using Peltevel.Gov.OBBERIA.EC.Sockets.Common.Readers;
@@ -49,6 +51,40 @@ namespace Peltevel.Gov.OBBERIA.EC.Tests
             Assert.Equal(MessageType.PingResponse, MessageUtility.GetXmlMessageType(reply));
             Assert.False(CorrelationIDDictionary.Contains(id));
             Assert.Equal(MessageType.Unknown, MessageUtility.GetXmlMessageType(reply));
+        }
+
+        [Fact]
+        public async Task Correlate_TypesEachIdOnceWhenTwoThreadsCorrelateItAtOnce()
+        {
+            string[] ids = new string[20000];
+            for (int i = 0; i < ids.Length; i++)
+            {
+                ids[i] = Guid.NewGuid().ToString();
+                CorrelationIDDictionary.Add(ids[i], MessageType.PingRequest);
+            }
+
+            // Two readers may correlate the same reply at once: the barrier lines them up on each id.
+            int typed = 0;
+            Barrier together = new Barrier(2);
+            Action correlateAll = () =>
+            {
+                try
+                {
+                    foreach (string id in ids)
+                    {
+                        together.SignalAndWait();
+                        if (CorrelationIDDictionary.Correlate(id) == MessageType.PingResponse)
+                            Interlocked.Increment(ref typed);
+                    }
+                }
+                finally
+                {
+                    together.RemoveParticipant();
+                }
+            };
+            await Task.WhenAll(Task.Run(correlateAll), Task.Run(correlateAll));
+
+            Assert.Equal(ids.Length, typed);
         }
 
         [Theory]

@@ -11,7 +11,7 @@ namespace Peltevel.Gov.OBBERIA.EC.Messages
     public class CorrelationIDDictionary
     {
         /// <summary>
-        /// Guards changes to the correlation ID table.
+        /// Guards every access to the correlation ID table.
         /// </summary>
         private static object LockObject;
 
@@ -87,12 +87,12 @@ namespace Peltevel.Gov.OBBERIA.EC.Messages
             MessageType requestMessageType = MessageType.Unknown;
             // Parsed outside any try, so a null or malformed ID throws to the caller.
             Guid correlationGuid = new Guid(correlationID);
-            // The existence check and read happen outside the lock; only the removal is locked.
-            if (_CorrelationIDs.ContainsKey(correlationGuid))
+            // The existence check, the read and the removal happen under one lock.
+            lock (LockObject)
             {
-                requestMessageType = _CorrelationIDs[correlationGuid];
-                lock (LockObject)
+                if (_CorrelationIDs.ContainsKey(correlationGuid))
                 {
+                    requestMessageType = _CorrelationIDs[correlationGuid];
                     // Each ID correlates once; a second call with the same ID returns Unknown.
                     _CorrelationIDs.Remove(correlationGuid);
                 }
@@ -111,9 +111,12 @@ namespace Peltevel.Gov.OBBERIA.EC.Messages
         {
             // Same Guid parsing rule as Correlate; this check does not remove the entry.
             Guid correlationGuid = new Guid(correlationID);
-            if (_CorrelationIDs.ContainsKey(correlationGuid))
+            lock (LockObject)
             {
-                return true;
+                if (_CorrelationIDs.ContainsKey(correlationGuid))
+                {
+                    return true;
+                }
             }
             return false;
         }
