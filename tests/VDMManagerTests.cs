@@ -8,7 +8,7 @@ namespace Peltevel.Gov.OBBERIA.EC.Tests
     public class VDMManagerTests
     {
         [Fact]
-        public void VDM_HandshakesPingsAtTheHeartbeatHandshakesAgainWhenPingsGoUnansweredAndClosesOnShutdown()
+        public void VDM_HandshakesPingsAtTheHeartbeatHandshakesAgainWhenPingsOrTheHandshakeGoUnansweredAndClosesOnShutdown()
         {
             using (VdmProcess vdm = new VdmProcess(47140, 47141))
             using (Peer deviceManager = VdmProcess.AcceptDeviceManagerConnection(47140))
@@ -17,9 +17,10 @@ namespace Peltevel.Gov.OBBERIA.EC.Tests
                 Assert.Equal(MessageType.HandshakeRequest, MessageUtility.GetXmlMessageType(handshake));
                 deviceManager.SendXml(VdmProcess.Answer(handshake, 1));
 
-                // Pings follow at the heartbeat of one second that the device manager gave.
+                // Pings follow at the heartbeat of one second that the device manager gave. They
+                // are answered past the 10 s that the first handshake waits before it returns.
                 Stopwatch interval = new Stopwatch();
-                for (int i = 0; i < 3; i++)
+                for (int i = 0; i < 12; i++)
                 {
                     string ping = deviceManager.ReceiveXml();
                     Assert.Equal(MessageType.PingRequest, MessageUtility.GetXmlMessageType(ping));
@@ -36,6 +37,10 @@ namespace Peltevel.Gov.OBBERIA.EC.Tests
                     unanswered++;
                 Assert.Equal(MessageType.HandshakeRequest, MessageUtility.GetXmlMessageType(message));
                 Assert.InRange(unanswered, 3, 4);
+
+                // An unanswered handshake is sent again.
+                message = deviceManager.ReceiveXml();
+                Assert.Equal(MessageType.HandshakeRequest, MessageUtility.GetXmlMessageType(message));
                 deviceManager.SendXml(VdmProcess.Answer(message, 1));
 
                 // On SIGTERM the VDM shuts down, closes the connection and ends.

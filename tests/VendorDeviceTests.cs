@@ -126,6 +126,12 @@ namespace Peltevel.Gov.OBBERIA.EC.Tests
                     Assert.Equal("IIR", Encoding.ASCII.GetString(sample.BiometricSample.Data, 0, 3));
                     client.SendXml(new DeviceEventResponse { RequestId = completed.RequestId, Return = new DeviceEventResponseReturn() });
 
+                    // A capture of one eye completes on its own, after the camera has tracked the eye.
+                    Assert.Equal(ReturnValueCode.Success, Command(client, StartCapture(BiometricPositionType.BP_IRIS_LEFT)).Return.Value);
+                    completed = client.Receive<DeviceEventRequest>();
+                    Assert.Equal(307259, Fetch(47153, BERRequestCode.GetSampleViewFrame).BiometricSample.Data.Length);
+                    client.SendXml(new DeviceEventResponse { RequestId = completed.RequestId, Return = new DeviceEventResponseReturn() });
+
                     // Stop ends a running capture.
                     Assert.Equal(ReturnValueCode.Success, Command(client, StartCapture(BiometricPositionType.BP_IRIS_LEFT)).Return.Value);
                     Assert.Equal(ReturnValueCode.Success, Command(client, new DeviceCommandRequest { StopCapture = new object() }).Return.Value);
@@ -137,6 +143,26 @@ namespace Peltevel.Gov.OBBERIA.EC.Tests
                 answering.Join();
                 Assert.DoesNotContain(MessageType.DeviceArrivalRequest, toDeviceManager);
                 Assert.Contains(MessageType.HandshakeRequest, toDeviceManager);
+            }
+        }
+
+        [Fact]
+        public void IrisDevice_RefusesEveryCaptureThatTheCameraCouldNotStart()
+        {
+            using (VdmProcess vdm = new VdmProcess(47160, 47161, false))
+            using (Peer deviceManager = VdmProcess.AcceptDeviceManagerConnection(47160))
+            {
+                deviceManager.SendXml(VdmProcess.Answer(deviceManager.ReceiveXml(), 10));
+                vdm.WaitForLog("IrisDeviceObject.InitializeDevice(): Exception");
+                using (Peer client = Peer.Connect(47161, new XmlSocketReader()))
+                {
+                    Assert.Equal(FailureReasonCode.UnidentifiedFailure, Command(client, StartCapture(BiometricPositionType.BP_IRIS_LEFT)).Return.FailureReason);
+                    Assert.Equal(FailureReasonCode.UnidentifiedFailure, Command(client, StartCapture(BiometricPositionType.BP_IRIS_LEFT)).Return.FailureReason);
+                    Assert.Equal(FailureReasonCode.DeviceNotReadyForCapture, Command(client, new DeviceCommandRequest { StopCapture = new object() }).Return.FailureReason);
+                }
+
+                vdm.Terminate();
+                Assert.True(vdm.WaitForExit(15000));
             }
         }
 

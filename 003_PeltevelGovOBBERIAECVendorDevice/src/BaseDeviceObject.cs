@@ -17,7 +17,8 @@ namespace Peltevel.Gov.OBBERIA.EC.VendorDeviceManager
     /// Base for vendor iris drivers: derived classes implement the abstract device steps, and this
     /// class turns XML, video and sample socket requests into calls to them and sends the status
     /// replies. Capture state is held in two flags. CaptureStarted is true from an accepted start
-    /// until a force or stop. CaptureComplete is false from an accepted start until a stop.
+    /// until a force or stop. CaptureComplete is false from an accepted start until a stop. A start
+    /// that fails in the vendor part restores both.
     /// </summary>
     public abstract class BaseDeviceObject : IDeviceObject, IDisposable
     {
@@ -237,6 +238,9 @@ namespace Peltevel.Gov.OBBERIA.EC.VendorDeviceManager
                 }
                 catch
                 {
+                    // No capture runs, so the flags go back to their values without one.
+                    this.CaptureStarted = false;
+                    this.CaptureComplete = true;
                     response.Return.Value = ReturnValueCode.Failure;
                     response.Return.FailureReason = FailureReasonCode.UnidentifiedFailure;
                 }

@@ -377,6 +377,7 @@ namespace Peltevel.Gov.OBBERIA.EC.VendorDeviceManager
             catch (Exception ex)
             {
                 TraceLogger.Log(string.Format("IrisDeviceObject.StartCapture(): Exception - {0}", ex.Message + Environment.NewLine + ex.StackTrace), TraceEventType.Error, LogType.Iris);
+                throw;
             }
         }
 
@@ -398,9 +399,10 @@ namespace Peltevel.Gov.OBBERIA.EC.VendorDeviceManager
                     _IrisGrabber.StopCapture();
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-
+                TraceLogger.Log(string.Format("IrisDeviceObject.StopCapture(): Exception - {0}", ex.Message + Environment.NewLine + ex.StackTrace), TraceEventType.Error, LogType.Iris);
+                throw;
             }
         }
 

@@ -114,11 +114,12 @@ namespace Peltevel.Gov.OBBERIA.EC.VendorDeviceManager
                         SendFailureNotification();
                     }
                 }
-                else if (status == (byte)IrisCaptureStatus.STATUS_TRACKING && PreviousStatus != (byte)IrisCaptureStatus.STATUS_TRACKING)
+                else if (status == (byte)IrisCaptureStatus.STATUS_TRACKING && PreviousStatus != (byte)IrisCaptureStatus.STATUS_TRACKING
+                    && whichEye == (int)IrisCaptureOption.IRIS_OPTION_DUAL)
                 {
-                    // This runs only when tracking begins, not on repeated tracking statuses. It
-                    // switches the session to dual mode, so the completion that follows takes the
-                    // dual branch if Result2 is not -1.
+                    // This runs only when tracking begins in a capture of both eyes, not on
+                    // repeated tracking statuses. It switches the session to dual mode, so the
+                    // completion that follows takes the dual branch if Result2 is not -1.
                     DualCapture = true;
                     whichEye = 1;
                     _IrisDeviceObject.CaptureStarted = true;

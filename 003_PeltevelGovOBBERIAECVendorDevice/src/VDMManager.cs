@@ -22,6 +22,7 @@ namespace Peltevel.Gov.OBBERIA.EC.VendorDeviceManager
         private ManualResetEvent _ThreadNotifyingEvent = new ManualResetEvent(false);
         private DeviceManagerSocketAgent _DMSocketAgent = null;
         private bool _IsConnectedToDeviceManager = false;
+        private volatile bool _IsShutdown = false;
         private int _PingInterval = 10;
 
         private static IrisDeviceObject _IrisDevice = null;
@@ -69,6 +70,8 @@ namespace Peltevel.Gov.OBBERIA.EC.VendorDeviceManager
         public void Shutdown()
         {
             TraceLogger.Log(string.Format(CultureInfo.CurrentCulture, "VDMManager.Shutdown(): Initiating VDM {0} shutdown", VDMName), System.Diagnostics.TraceEventType.Information, LogType.Error);
+            // The ping loop ends, and queues no reconnect, once this is set.
+            _IsShutdown = true;
             
             // This iterates over a copy. If ShutdownDevice raises a removal synchronously, the
             // handler removes the entry from _Devices, and enumerating the live dictionary would
@@ -131,7 +134,8 @@ namespace Peltevel.Gov.OBBERIA.EC.VendorDeviceManager
         {
             HandshakeWithDeviceManager();
             
-            foreach (KeyValuePair<string, DeviceManagerEventRequest> keyValuePair in _DeviceArrivals)
+            // A copy, as arrivals and removals may change the dictionary meanwhile.
+            foreach (KeyValuePair<string, DeviceManagerEventRequest> keyValuePair in _DeviceArrivals.ToList())
             {
                 SendDeviceArrivalRequest(keyValuePair.Value);
             }
@@ -187,13 +191,14 @@ namespace Peltevel.Gov.OBBERIA.EC.VendorDeviceManager
             //Retry connecting till DM responds
             _IsConnectedToDeviceManager = false;
             // Each attempt waits until the response handler or the send failure path sets the
-            // event. The 10 s sleep spaces out retries and also delays the return after success.
+            // event, or one heartbeat has passed without a reply. The 10 s sleep spaces out
+            // retries and also delays the return after success.
             do
             {
                 _ThreadNotifyingEvent.Reset();
 
                 ThreadPool.QueueUserWorkItem(new WaitCallback(SendHandshakeSignal));
-                _ThreadNotifyingEvent.WaitOne();
+                _ThreadNotifyingEvent.WaitOne(_PingInterval * 1000);
 
                 Thread.Sleep(10000);
             } while (!_IsConnectedToDeviceManager);
@@ -296,7 +301,7 @@ namespace Peltevel.Gov.OBBERIA.EC.VendorDeviceManager
             // resets the count.
             bool isFaulted = false;
             int failureCount = 0;
-            while (!isFaulted)
+            while (!isFaulted && !_IsShutdown)
             {
                 // On the first pass RequestId is null, so the check is skipped. With HeartBeat 10,
                 // pings go out at 0, 10 and 20 s. If none is answered, the count reaches 3 at 30 s
@@ -336,20 +341,22 @@ namespace Peltevel.Gov.OBBERIA.EC.VendorDeviceManager
                 {
                     TraceLogger.Log(string.Format(CultureInfo.CurrentCulture, "VDMManager.SendPingSignal(): Exception - {0}", ex.Message + Environment.NewLine + ex.StackTrace), System.Diagnostics.TraceEventType.Error, LogType.Debug);
                     // A send failure faults the loop at once, without waiting for three misses.
-                    // Other exceptions are ignored, and pinging continues.
+                    // Other exceptions end the loop without a reconnect.
                     isFaulted = true;
                     break;
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
+                    TraceLogger.Log(string.Format(CultureInfo.CurrentCulture, "VDMManager.SendPingSignal(): Exception - {0}", ex.Message + Environment.NewLine + ex.StackTrace), System.Diagnostics.TraceEventType.Error, LogType.Debug);
+                    break;
                 }
 
                 Thread.Sleep(_PingInterval * 1000);
             }
 
-            // This is reached only when faulted, so a reconnect is queued, and this ping thread
+            // A reconnect is queued only when faulted and not shut down, and this ping thread
             // ends.
-            if (isFaulted)
+            if (isFaulted && !_IsShutdown)
             {
                 ThreadPool.QueueUserWorkItem(new WaitCallback(HandleConnectionReset));
             }

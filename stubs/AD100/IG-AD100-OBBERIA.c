@@ -64,8 +64,8 @@ static void *run_capture(void *unused)
     int frame;
     (void)unused;
 
-    if (capture.which_eye == EYE_BOTH)
-        capture.on_status(STATUS_TRACKING);
+    /* The camera tracks the eye, or both eyes, before it shows them. */
+    capture.on_status(STATUS_TRACKING);
     for (frame = 0; frame < PREVIEW_FRAMES && !stop_requested(); frame++) {
         draw_eye(preview, frame);
         capture.on_image(preview, capture.which_eye);

@@ -13,7 +13,8 @@ namespace Peltevel.Gov.OBBERIA.EC.Tests.Helpers
 {
     /// <summary>
     /// The VDM program in a process of its own, from a copy of the build output with settings
-    /// that point it at the test's device manager port and give its device ports of its own.
+    /// that point it at the test's device manager port and give its device ports of its own;
+    /// without the camera, the copy lacks the camera's native library.
     /// </summary>
     internal sealed class VdmProcess : IDisposable
     {
@@ -21,9 +22,11 @@ namespace Peltevel.Gov.OBBERIA.EC.Tests.Helpers
         private readonly Process _Process;
         private readonly BlockingCollection<string> _Output = new BlockingCollection<string>();
 
-        public VdmProcess(int deviceManagerPort, int firstDevicePort)
+        public VdmProcess(int deviceManagerPort, int firstDevicePort, bool withCamera = true)
         {
             CopyFolder(AppContext.BaseDirectory, _Folder);
+            if (!withCamera)
+                File.Delete(Path.Combine(_Folder, "IG-AD100-OBBERIA.DLL"));
             File.WriteAllText(Path.Combine(_Folder, "Peltevel.Gov.OBBERIA.EC.VendorDevice.dll.config"), string.Format(
                 "<configuration><appSettings><add key=\"DMSocketPort\" value=\"{0}\" /><add key=\"IrisXmlSocketServerPort\" value=\"{1}\" />" +
                 "<add key=\"IrisVideoSocketServerPort\" value=\"{2}\" /><add key=\"IrisSampleSocketServerPort\" value=\"{3}\" /></appSettings></configuration>",
