@@ -597,9 +597,7 @@ namespace Peltevel.Gov.OBBERIA.EC.SocketAgents
             // FormatException, which Connect does not catch, so it reaches the caller.
             IPAddress ip = IPAddress.Parse(serverName);                
 
-            IPEndPoint remoteEndpoint = new IPEndPoint(ip, portNo);
-
-            return remoteEndpoint;
+            return new IPEndPoint(ip, portNo);
         }
 
         /// <summary>
