@@ -142,66 +142,66 @@ namespace Peltevel.Gov.OBBERIA.EC.Messages
         /// Copies a device arrival into the client reply shape; the source object is left
         /// unchanged.
         /// </summary>
-        public static ClientCommandResponseArrival ConvertToClientCommandResponse(DeviceManagerEventRequestArrival arrival1)
+        public static ClientCommandResponseArrival ConvertToClientCommandResponse(DeviceManagerEventRequestArrival deviceArrival)
         {
-            ClientCommandResponseArrival arrival2 = new ClientCommandResponseArrival();
+            ClientCommandResponseArrival clientArrival = new ClientCommandResponseArrival();
 
-            arrival2.DeviceURI = arrival1.DeviceURI;
-            arrival2.Modality = arrival1.Modality;
-            arrival2.DeviceMake = arrival1.DeviceMake;
-            arrival2.DeviceModel = arrival1.DeviceModel;
-            arrival2.HardwareRev = arrival1.HardwareRev;
-            arrival2.FirmwareRev = arrival1.FirmwareRev;
-            arrival2.SerialNumber = arrival1.SerialNumber;
+            clientArrival.DeviceURI = deviceArrival.DeviceURI;
+            clientArrival.Modality = deviceArrival.Modality;
+            clientArrival.DeviceMake = deviceArrival.DeviceMake;
+            clientArrival.DeviceModel = deviceArrival.DeviceModel;
+            clientArrival.HardwareRev = deviceArrival.HardwareRev;
+            clientArrival.FirmwareRev = deviceArrival.FirmwareRev;
+            clientArrival.SerialNumber = deviceArrival.SerialNumber;
 
             // Capabilities must be non-null on the input, or the copies below throw
             // NullReferenceException.
-            arrival2.Capabilities = new ClientCommandResponseArrivalCapabilities();
-            arrival2.Capabilities.AutoCapture = arrival1.Capabilities.AutoCapture;
-            arrival2.Capabilities.Detection = arrival1.Capabilities.Detection;
-            arrival2.Capabilities.DisableAutoCapture = arrival1.Capabilities.DisableAutoCapture;
-            arrival2.Capabilities.GraphicalFeedback = arrival1.Capabilities.GraphicalFeedback;
-            arrival2.Capabilities.UserFeedback = arrival1.Capabilities.UserFeedback;
-            arrival2.Capabilities.Video = arrival1.Capabilities.Video;
+            clientArrival.Capabilities = new ClientCommandResponseArrivalCapabilities();
+            clientArrival.Capabilities.AutoCapture = deviceArrival.Capabilities.AutoCapture;
+            clientArrival.Capabilities.Detection = deviceArrival.Capabilities.Detection;
+            clientArrival.Capabilities.DisableAutoCapture = deviceArrival.Capabilities.DisableAutoCapture;
+            clientArrival.Capabilities.GraphicalFeedback = deviceArrival.Capabilities.GraphicalFeedback;
+            clientArrival.Capabilities.UserFeedback = deviceArrival.Capabilities.UserFeedback;
+            clientArrival.Capabilities.Video = deviceArrival.Capabilities.Video;
 
             // A null format list stays null in the reply; an empty list gives an empty array.
-            if (arrival1.Capabilities.VideoFormats != null)
+            if (deviceArrival.Capabilities.VideoFormats != null)
             {
-                arrival2.Capabilities.VideoFormats = new ClientCommandResponseArrivalCapabilitiesVideoFormat[arrival1.Capabilities.VideoFormats.Length];
-                for (int i = 0; i < arrival1.Capabilities.VideoFormats.Length; i++)
+                clientArrival.Capabilities.VideoFormats = new ClientCommandResponseArrivalCapabilitiesVideoFormat[deviceArrival.Capabilities.VideoFormats.Length];
+                for (int i = 0; i < deviceArrival.Capabilities.VideoFormats.Length; i++)
                 {
                     ClientCommandResponseArrivalCapabilitiesVideoFormat format = new ClientCommandResponseArrivalCapabilitiesVideoFormat();
-                    format.Modality = arrival1.Capabilities.VideoFormats[i].Modality;
-                    format.VideoFormatId = arrival1.Capabilities.VideoFormats[i].VideoFormatId;
+                    format.Modality = deviceArrival.Capabilities.VideoFormats[i].Modality;
+                    format.VideoFormatId = deviceArrival.Capabilities.VideoFormats[i].VideoFormatId;
 
                     // Every video format needs a FrameType, or this copy throws.
                     format.FrameType = new ClientCommandResponseArrivalCapabilitiesVideoFormatFrameType();
-                    format.FrameType.PixelFormat = arrival1.Capabilities.VideoFormats[i].FrameType.PixelFormat;
-                    format.FrameType.PixelResolution = arrival1.Capabilities.VideoFormats[i].FrameType.PixelResolution;
-                    format.FrameType.BiometricPosition = arrival1.Capabilities.VideoFormats[i].FrameType.BiometricPosition;
-                    format.FrameType.Size = arrival1.Capabilities.VideoFormats[i].FrameType.Size;
+                    format.FrameType.PixelFormat = deviceArrival.Capabilities.VideoFormats[i].FrameType.PixelFormat;
+                    format.FrameType.PixelResolution = deviceArrival.Capabilities.VideoFormats[i].FrameType.PixelResolution;
+                    format.FrameType.BiometricPosition = deviceArrival.Capabilities.VideoFormats[i].FrameType.BiometricPosition;
+                    format.FrameType.Size = deviceArrival.Capabilities.VideoFormats[i].FrameType.Size;
 
                     // Indexes match the source, so the format order is preserved.
-                    arrival2.Capabilities.VideoFormats[i] = format;
+                    clientArrival.Capabilities.VideoFormats[i] = format;
                 }
             }
 
-            if (arrival1.Capabilities.SampleFormats != null)
+            if (deviceArrival.Capabilities.SampleFormats != null)
             {
-                arrival2.Capabilities.SampleFormats = new ClientCommandResponseArrivalCapabilitiesSampleFormat[arrival1.Capabilities.SampleFormats.Length];
-                for (int i = 0; i < arrival1.Capabilities.SampleFormats.Length; i++)
+                clientArrival.Capabilities.SampleFormats = new ClientCommandResponseArrivalCapabilitiesSampleFormat[deviceArrival.Capabilities.SampleFormats.Length];
+                for (int i = 0; i < deviceArrival.Capabilities.SampleFormats.Length; i++)
                 {
                     ClientCommandResponseArrivalCapabilitiesSampleFormat format = new ClientCommandResponseArrivalCapabilitiesSampleFormat();
-                    format.FormatId = arrival1.Capabilities.SampleFormats[i].FormatId;
-                    format.PixelResolution = arrival1.Capabilities.SampleFormats[i].PixelResolution;
-                    format.SampleFormatId = arrival1.Capabilities.SampleFormats[i].SampleFormatId;
-                    format.Size = arrival1.Capabilities.SampleFormats[i].Size;
-                    format.Views = arrival1.Capabilities.SampleFormats[i].Views;
+                    format.FormatId = deviceArrival.Capabilities.SampleFormats[i].FormatId;
+                    format.PixelResolution = deviceArrival.Capabilities.SampleFormats[i].PixelResolution;
+                    format.SampleFormatId = deviceArrival.Capabilities.SampleFormats[i].SampleFormatId;
+                    format.Size = deviceArrival.Capabilities.SampleFormats[i].Size;
+                    format.Views = deviceArrival.Capabilities.SampleFormats[i].Views;
 
-                    arrival2.Capabilities.SampleFormats[i] = format;
+                    clientArrival.Capabilities.SampleFormats[i] = format;
                 }
             }
-            return arrival2;
+            return clientArrival;
         }
     }
 }
