@@ -22,13 +22,11 @@ namespace Peltevel.Gov.OBBERIA.EC.SocketServer
     {
         #region Class Member Declarations
         private IPAddress _LocalIPAddress = null;
-        # region ECJH_NTH_002 
         /// <summary>
         /// List of the Port Numbers
         /// </summary>
         private List<int> _PortNumbers = null;
         private int _PortNumber = 0;
-        #endregion
        
         /// <summary>
         /// TCP/IP Listener instance
