@@ -138,11 +138,11 @@ namespace Peltevel.Gov.OBBERIA.EC.SocketServer
                         }
                         break;
                     case MessageType.DeviceArrivalRequest:
-                        DeviceManagerEventRequest arivalDevMgrEvReq = MessageSerializer.Deserialize<DeviceManagerEventRequest>(messageContent);
-                        TraceLogger.Log(string.Format(CultureInfo.CurrentCulture, "DeviceManagerSocketServer:ProcessMessage(): Received {0} message with Request Id:{1}{2}", messageType.ToString(), arivalDevMgrEvReq.RequestId, Environment.NewLine + messageContent), TraceEventType.Verbose, LogType.MessageViewer);
+                        DeviceManagerEventRequest arrivalDevMgrEvReq = MessageSerializer.Deserialize<DeviceManagerEventRequest>(messageContent);
+                        TraceLogger.Log(string.Format(CultureInfo.CurrentCulture, "DeviceManagerSocketServer:ProcessMessage(): Received {0} message with Request Id:{1}{2}", messageType.ToString(), arrivalDevMgrEvReq.RequestId, Environment.NewLine + messageContent), TraceEventType.Verbose, LogType.MessageViewer);
                         if (null != OnDeviceArrivalEventRequest)
                         {
-                            OnDeviceArrivalEventRequest(arivalDevMgrEvReq, socketState);
+                            OnDeviceArrivalEventRequest(arrivalDevMgrEvReq, socketState);
                         }
                         break;
                     case MessageType.DeviceRemovalRequest:

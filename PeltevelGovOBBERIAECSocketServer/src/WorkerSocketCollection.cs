@@ -60,20 +60,20 @@ namespace Peltevel.Gov.OBBERIA.EC.SocketServer
         /// </summary>
         public static Socket GetSocket(string programName)
         {
-            WorkerSocket wSocket = null;
+            WorkerSocket matchingSocket = null;
             lock (_LockObject)
             {
                 for (int i = 0; i < _Sockets.Count; i++)
                 {
-                    WorkerSocket wsocket = _Sockets[i];
-                    if (wsocket != null && wsocket.ProgramName == programName)
+                    WorkerSocket wSocket = _Sockets[i];
+                    if (wSocket != null && wSocket.ProgramName == programName)
                     {
-                        wSocket = wsocket;
+                        matchingSocket = wSocket;
                     }
 
                 }
             }
-            return wSocket != null ? wSocket.Socket : null;
+            return matchingSocket != null ? matchingSocket.Socket : null;
         }
 
         /// <summary>
@@ -87,9 +87,9 @@ namespace Peltevel.Gov.OBBERIA.EC.SocketServer
             {
                 for (int i = 0; i < _Sockets.Count; i++)
                 {
-                    WorkerSocket wsocket = _Sockets[i];
-                    if (wsocket != null && !wsocket.IsVDM)
-                        clientSockets.Add(wsocket.Socket);
+                    WorkerSocket wSocket = _Sockets[i];
+                    if (wSocket != null && !wSocket.IsVDM)
+                        clientSockets.Add(wSocket.Socket);
                 }
             }
             return clientSockets;
