@@ -22,7 +22,7 @@ namespace Peltevel.Gov.OBBERIA.EC.VendorDeviceManager
 
         public static int AD100SerialNumber = 0;
 
-        private static int Inavalidbiometric = 0;
+        private static int InvalidBiometric = 0;
 
         private static byte PreviousStatus = (byte)IrisCaptureStatus.STATUS_COMPLETED;
 
@@ -88,8 +88,8 @@ namespace Peltevel.Gov.OBBERIA.EC.VendorDeviceManager
                 if (status == (byte)IrisCaptureStatus.STATUS_COMPLETED)
                 {
                     // This is the single-eye path. It needs a usable Result1, no dual switch, and
-                    // a whichEye other than 2.
-                    if (Result1 != -1 && whichEye != 2 && !DualCapture)
+                    // a whichEye of one eye.
+                    if (Result1 != -1 && whichEye != (int)IrisCaptureOption.IRIS_OPTION_DUAL && !DualCapture)
                     {
                         if (OnCaptureComplete != null)
                         {
@@ -121,7 +121,7 @@ namespace Peltevel.Gov.OBBERIA.EC.VendorDeviceManager
                     // repeated tracking statuses. It switches the session to dual mode, so the
                     // completion that follows takes the dual branch if Result2 is not -1.
                     DualCapture = true;
-                    whichEye = 1;
+                    whichEye = (int)IrisCaptureOption.IRIS_OPTION_RIGHT;
                     _IrisDeviceObject.CaptureStarted = true;
                 }
                 else if (status == (byte)IrisCaptureStatus.STATUS_FAILURE)
@@ -132,7 +132,7 @@ namespace Peltevel.Gov.OBBERIA.EC.VendorDeviceManager
                     {
                         SendFailureNotification();
                     }
-                    catch (Exception ex)
+                    catch (Exception)
                     {
                     }
                 }
@@ -187,12 +187,12 @@ namespace Peltevel.Gov.OBBERIA.EC.VendorDeviceManager
             if (missingBiometrics != null && missingBiometrics.Length > 0)
             {
                 if (startCaptureRequest.StartCapture.BiometricPosition == BiometricPositionType.BP_IRIS_LEFT
-                    && missingBiometrics[0].BiometricPosition == BiometricPositionType.BP_IRIS_LEFT) Inavalidbiometric = 1;
+                    && missingBiometrics[0].BiometricPosition == BiometricPositionType.BP_IRIS_LEFT) InvalidBiometric = 1;
                 else if (startCaptureRequest.StartCapture.BiometricPosition == BiometricPositionType.BP_IRIS_RIGHT
-                    && missingBiometrics[0].BiometricPosition == BiometricPositionType.BP_IRIS_RIGHT) Inavalidbiometric = 1;
+                    && missingBiometrics[0].BiometricPosition == BiometricPositionType.BP_IRIS_RIGHT) InvalidBiometric = 1;
                 else if (startCaptureRequest.StartCapture.BiometricPosition == BiometricPositionType.BP_IRIS_DOUBLE)
                 {
-                    if (missingBiometrics.Length > 1) Inavalidbiometric = 1;
+                    if (missingBiometrics.Length > 1) InvalidBiometric = 1;
                     else if (missingBiometrics[0].BiometricPosition == BiometricPositionType.BP_IRIS_LEFT) Biometric = BiometricPositionType.BP_IRIS_RIGHT;
                     else if (missingBiometrics[0].BiometricPosition == BiometricPositionType.BP_IRIS_RIGHT) Biometric = BiometricPositionType.BP_IRIS_LEFT;
                 }
@@ -208,8 +208,7 @@ namespace Peltevel.Gov.OBBERIA.EC.VendorDeviceManager
 
         public void StopCapture()
         {
-            int Result = -1;
-            Result = AD100.AbortCapture(2);
+            AD100.AbortCapture((int)AD100.eAbortStates.ABORT_ALL);
         }
 
         public void ResetCamera()
@@ -222,11 +221,11 @@ namespace Peltevel.Gov.OBBERIA.EC.VendorDeviceManager
             _IrisDeviceObject.CaptureStarted = true;
             // The field is static and is only ever set to 1, so it must be cleared before each
             // request is evaluated.
-            Inavalidbiometric = 0;
+            InvalidBiometric = 0;
             BiometricPositionType Biometric = GetRequestBiometricPosition(startCaptureRequest);
             TraceLogger.Log("IrisGrabber.StartCapture(): Before Start Capture Call - ", System.Diagnostics.TraceEventType.Information, LogType.Debug);
 
-            if (Inavalidbiometric == 1)
+            if (InvalidBiometric == 1)
                 SendFailureNotification();
             else
             {
@@ -239,7 +238,6 @@ namespace Peltevel.Gov.OBBERIA.EC.VendorDeviceManager
                 CBImage = CaptureImageCallBackMethod;
                 CBStatus = CaptureStatusCallBackMethod;
                 int rError = -1;
-                int rTaskID = -1;
 
 
                 // pImage1, pImage2 and the result, quality and rotation fields are static, so the
