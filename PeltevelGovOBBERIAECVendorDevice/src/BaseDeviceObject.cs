@@ -371,11 +371,11 @@ namespace Peltevel.Gov.OBBERIA.EC.VendorDeviceManager
         /// The frame is emptied only after the vendor GetSample has returned, so it can still read
         /// the current frame.
         /// </summary>
-        private void SampleSocketServerOnSampleRequest(BERRequest getFrameRequest)
+        private void SampleSocketServerOnSampleRequest(BERRequest getSampleRequest)
         {
-            TraceLogger.Log(string.Format(CultureInfo.CurrentCulture, this.GetType().Name + ".SampleSocketServerOnSampleRequest(): Received Get Sample request with Request Id:{0}", getFrameRequest.RequestId), TraceEventType.Information, LogType.SampleRequest);
+            TraceLogger.Log(string.Format(CultureInfo.CurrentCulture, this.GetType().Name + ".SampleSocketServerOnSampleRequest(): Received Get Sample request with Request Id:{0}", getSampleRequest.RequestId), TraceEventType.Information, LogType.SampleRequest);
             // Let the device control take its steps
-            GetSample(getFrameRequest);
+            GetSample(getSampleRequest);
 
             //Since capture completed ...
             SetCurrentFrame(new byte[0]);

@@ -167,9 +167,9 @@ namespace Peltevel.Gov.OBBERIA.EC.VendorDeviceManager
             _ThreadNotifyingEvent.Set();
         }
 
-        private void DMSocketAgentOnPingEventResponse(DeviceManagerEventResponse deviceManagerEventRequest)
+        private void DMSocketAgentOnPingEventResponse(DeviceManagerEventResponse deviceManagerEventResponse)
         {
-            TraceLogger.Log(string.Format(CultureInfo.CurrentCulture, "VDMManager.DMSocketAgentOnPingEventResponse(): Received ping response from DM for Request ID:{0}", deviceManagerEventRequest.RequestId), System.Diagnostics.TraceEventType.Information, LogType.Diagnostic);
+            TraceLogger.Log(string.Format(CultureInfo.CurrentCulture, "VDMManager.DMSocketAgentOnPingEventResponse(): Received ping response from DM for Request ID:{0}", deviceManagerEventResponse.RequestId), System.Diagnostics.TraceEventType.Information, LogType.Diagnostic);
         }
 
         private void DMSocketAgentOnDeviceArrivalEventResponse(DeviceManagerEventResponse deviceManagerEventResponse)
