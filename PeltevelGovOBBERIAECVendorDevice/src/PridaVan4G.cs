@@ -29,11 +29,7 @@ namespace Peltevel.Gov.OBBERIA.EC.VendorDeviceManager
             iir_ISO.img2Rotation = Rotation;
             iir_ISO.img2RotationUncertainty = UnRot;
             // The result is null only when both images are null.
-            byte[] ISOData = iirImage.MakeIrisISO(iir_ISO);
-
-            
-            
-            return ISOData;
+            return iirImage.MakeIrisISO(iir_ISO);
 
         }
 
@@ -71,9 +67,7 @@ namespace Peltevel.Gov.OBBERIA.EC.VendorDeviceManager
                     iir_ISO.img1RotationUncertainty = ImgRotUn;
                 }
 
-                byte[] ISOData = iirImage.MakeIrisISO(iir_ISO);
-
-                return ISOData;
+                return iirImage.MakeIrisISO(iir_ISO);
         
         }
 
